@@ -78,7 +78,7 @@ namespace DM2Install
             
             string WelmelixBasePath        = RegistryUtils.readRegistry(instance, "Base", "dGALAXYHOME");
             string dInstallDir            = WelmelixBasePath + @"\" + "Base";
-            string sPath                  = System.Environment.GetEnvironmentVariable("Path");
+            string sPath                  = System.Environment.GetEnvironmentVariable("PATH");
 
             evDm2.DebugLvl(FUNCTIONNAME, LOG_INFO, "Welmelix Base Path : [{0}]", dInstallDir);
 
