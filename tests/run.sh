@@ -6,8 +6,9 @@ export TMPDIR=$t MONO_REGISTRY_PATH=$t/reg
 python3 stubs/tds_server.py $port $t/dm2.db src/DM2WebDB/dmSetting.sql &
 trap "kill $!" EXIT
 reg() {
-    mkdir -p $t/reg/LocalMachine/software/welmelix/inst7/$1
-    echo "<values><value name=\"$2\" type=\"string\">$3</value></values>" > $t/reg/LocalMachine/software/welmelix/inst7/$1/values.xml
+    d=$t/reg/LocalMachine/software/welmelix/inst7/$1
+    mkdir -p $d
+    echo "<values><value name=\"$2\" type=\"string\">$3</value></values>" > $d/values.xml
 }
 reg base dGALAXYHOME /opt/welmelix
 reg database sDM2ConnectionString "Data Source=127.0.0.1,$port;User ID=sa;Password=x"
